@@ -1,0 +1,64 @@
+using System;
+using System.Xml.XPath;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace LanveRen.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class MainContent : ContentPage
+    {
+        /// <summary>
+        /// Starts at 5 so the first tick empties the bar and moves to 1; one full cycle is five
+        /// ticks, 2.5 seconds.
+        /// </summary>
+        int Count = 5;
+
+        public MainContent()
+        {
+            InitializeComponent();
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+
+            Device.StartTimer(TimeSpan.FromSeconds(0.5), () => {
+
+                switch (Count)
+                {
+                    case 1:
+                        this.lblUnderDeveloping.Text = "Under Developing .";
+                        // The 400 ms animation is shorter than the 500 ms tick, so each step
+                        // finishes before the next one begins.
+                        this.progressBar.ProgressTo(0.25, 400, Easing.Linear);
+                        Count = Count + 1;
+                        break;
+                    case 2:
+                        this.lblUnderDeveloping.Text = "Under Developing . .";
+                        this.progressBar.ProgressTo(0.50, 400, Easing.Linear);
+                        Count = Count + 1;
+                        break;
+                    case 3:
+                        this.lblUnderDeveloping.Text = "Under Developing . . .";
+                        this.progressBar.ProgressTo(0.75, 400, Easing.Linear);
+                        Count = Count + 1;
+                        break;
+                    case 4:
+                        this.lblUnderDeveloping.Text = "Under Developing . . . .";
+                        this.progressBar.ProgressTo(1, 400, Easing.Linear);
+                        Count = Count + 1;
+                        break;
+                    case 5:
+                        this.lblUnderDeveloping.Text = "Under Developing . . . .";
+                        this.progressBar.ProgressTo(0, 400, Easing.Linear);
+                        Count = 1;
+                        break;
+                }
+
+                // Returning true keeps the timer firing every half second.
+                return true;
+            });
+        }
+    }
+}
