@@ -60,8 +60,11 @@ namespace LanveRen.Stubs
             shown = page;
             page.IsPlatformEnabled = true;
             Console.WriteLine($"== {page.GetType().Name}");
+            entries.Clear();
             foreach (var element in Elements(page))
             {
+                if (element is Entry entry)
+                    entries.Enqueue(entry);
                 if (element is Label || element is ProgressBar)
                 {
                     element.PropertyChanged -= Changed;
@@ -73,9 +76,6 @@ namespace LanveRen.Stubs
             page.SendAppearing();
             if (page is MasterDetailPage menu)
                 menu.Detail.SendAppearing();
-            entries.Clear();
-            foreach (var entry in Elements(page).OfType<Entry>())
-                entries.Enqueue(entry);
             Prompt();
         }
 
