@@ -18,17 +18,21 @@ namespace LanveRen.Tests
     {
         readonly App app = ConsolePlatform.Start(() => new App());
         readonly WebApplication responder = WebApplication.Create();
-        string answer, alert;
+        readonly BlockingCollection<string> alerts = new BlockingCollection<string>();
+        readonly TaskCompletionSource<Page> pushed = new TaskCompletionSource<Page>();
+        string answer;
         Entry focused;
 
         public AppTests()
         {
             responder.Urls.Add("http://127.0.0.1:0");
             responder.MapGet("/bm-webapi/Login", (string companyCode, string username, string password) =>
-                companyCode + " " + username + " " + password == "C1 ali P@ss" ? answer : "request lost its fields");
+                companyCode + " " + username + " " + password != "C1 ali P@ss" ? "request lost its fields"
+                : Device.InvokeOnMainThreadAsync(() => { }).Wait(TimeSpan.FromSeconds(2)) ? answer : "main loop blocked while waiting");
             responder.Start();
             HttpClient.DefaultProxy = new WebProxy(responder.Urls.First());
-            MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, args) => alert = args.Message, app.MainPage);
+            MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, args) => alerts.Add(args.Message), app.MainPage);
+            app.ModalPushed += (s, e) => pushed.SetResult(e.Modal);
             foreach (var name in new[] { "txtCompanyCode", "txtUsername", "txtPassword" })
                 Field(name).FocusChangeRequested += (s, e) => focused = (Entry)s;
         }
@@ -36,6 +40,10 @@ namespace LanveRen.Tests
         public void Dispose() => responder.DisposeAsync().AsTask().Wait();
 
         Entry Field(string name) => app.MainPage.FindByName<Entry>(name);
+
+        string Alert() => alerts.TryTake(out var message, TimeSpan.FromSeconds(5)) ? message : null;
+
+        string Password() => Device.InvokeOnMainThreadAsync(() => Field("txtPassword").Text).Result;
 
         void Login(params string[] lines)
         {
@@ -47,7 +55,8 @@ namespace LanveRen.Tests
         {
             answer = "3";
             Login("C1", "ali", "P@ss");
-            var main = Assert.IsType<MainPage>(Assert.Single(app.MainPage.Navigation.ModalStack));
+            Assert.True(pushed.Task.Wait(TimeSpan.FromSeconds(5)));
+            var main = Assert.IsType<MainPage>(pushed.Task.Result);
             return Assert.IsType<MainContent>(Assert.IsType<NavigationPage>(main.Detail).CurrentPage);
         }
 
@@ -62,9 +71,9 @@ namespace LanveRen.Tests
         {
             Login(companyCode, username, password);
 
-            Assert.Equal(message, alert);
+            Assert.Equal(message, Alert());
             Assert.Same(Field(field), focused);
-            Assert.Equal(passwordLeft, Field("txtPassword").Text);
+            Assert.Equal(passwordLeft, Password());
         }
 
         [Theory]
@@ -77,8 +86,8 @@ namespace LanveRen.Tests
             this.answer = answer;
             Login("C1", "ali", "P@ss");
 
-            Assert.Equal(message, alert);
-            Assert.Equal("", Field("txtPassword").Text);
+            Assert.Equal(message, Alert());
+            Assert.Equal("", Password());
         }
 
         [Fact]
@@ -87,7 +96,7 @@ namespace LanveRen.Tests
             await responder.StopAsync();
             Login("C1", "ali", "P@ss");
 
-            Assert.Equal("ربما قد تكون غير متصل بالانترنت", alert);
+            Assert.Equal("ربما قد تكون غير متصل بالانترنت", Alert());
         }
 
         [Fact]
@@ -95,7 +104,7 @@ namespace LanveRen.Tests
         {
             LoginToMainContent();
 
-            Assert.Null(alert);
+            Assert.Empty(alerts);
         }
 
         [Fact]

@@ -15,7 +15,7 @@ namespace LanveRen.Views
             btnLogin.Clicked += (s, e) => Login();
         }
 
-        private void Login()
+        private async void Login()
         {
             if (string.IsNullOrWhiteSpace(txtCompanyCode.Text))
             {
@@ -41,7 +41,7 @@ namespace LanveRen.Views
 
             try
             {
-                string login = new HttpClient().GetStringAsync(string.Format("http://demo.example/bm-webapi/Login?ApiKey=YOUR_API_KEY&CompanyCode={0}&Username={1}&Password={2}", Uri.EscapeDataString(txtCompanyCode.Text), Uri.EscapeDataString(txtUsername.Text), Uri.EscapeDataString(txtPassword.Text))).Result;
+                string login = await new HttpClient().GetStringAsync(string.Format("http://demo.example/bm-webapi/Login?ApiKey=YOUR_API_KEY&CompanyCode={0}&Username={1}&Password={2}", Uri.EscapeDataString(txtCompanyCode.Text), Uri.EscapeDataString(txtUsername.Text), Uri.EscapeDataString(txtPassword.Text)));
 
                 switch (login)
                 {

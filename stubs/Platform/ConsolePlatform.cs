@@ -17,7 +17,12 @@ namespace LanveRen.Stubs
     public class ConsolePlatform : IPlatformServices
     {
         static readonly BlockingCollection<Action> mainLoop = new BlockingCollection<Action>();
-        static readonly Thread mainThread = new Thread(() => { foreach (var action in mainLoop.GetConsumingEnumerable()) action(); }) { IsBackground = true };
+        static readonly Thread mainThread = new Thread(() =>
+        {
+            SynchronizationContext.SetSynchronizationContext(new MainLoopContext());
+            foreach (var action in mainLoop.GetConsumingEnumerable())
+                action();
+        }) { IsBackground = true };
         static readonly Queue<Entry> entries = new Queue<Entry>();
         static Page shown;
 
@@ -131,6 +136,12 @@ namespace LanveRen.Stubs
             public override bool SystemEnabled => false;
             protected override void EnableTimer() { }
             protected override void DisableTimer() { }
+        }
+
+        /// <summary>Brings an await on the main loop back to it, as a phone's UI thread does.</summary>
+        class MainLoopContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback callback, object state) => ConsolePlatform.Post(() => callback(state));
         }
 
         class ConsoleDeviceInfo : DeviceInfo
