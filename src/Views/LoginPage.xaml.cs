@@ -41,7 +41,9 @@ namespace LanveRen.Views
 
             try
             {
-                string login = await new HttpClient().GetStringAsync(string.Format("http://demo.example/bm-webapi/Login?ApiKey=YOUR_API_KEY&CompanyCode={0}&Username={1}&Password={2}", Uri.EscapeDataString(txtCompanyCode.Text), Uri.EscapeDataString(txtUsername.Text), Uri.EscapeDataString(txtPassword.Text)));
+                string login;
+                using (var client = new HttpClient())
+                    login = await client.GetStringAsync(string.Format("http://demo.example/bm-webapi/Login?ApiKey=YOUR_API_KEY&CompanyCode={0}&Username={1}&Password={2}", Uri.EscapeDataString(txtCompanyCode.Text), Uri.EscapeDataString(txtUsername.Text), Uri.EscapeDataString(txtPassword.Text)));
 
                 switch (login)
                 {
