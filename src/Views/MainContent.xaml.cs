@@ -14,6 +14,9 @@ namespace LanveRen.Views
         /// </summary>
         int Count = 5;
 
+        /// <summary>Bumped on each appearing and disappearing: a timer stops once it no longer matches.</summary>
+        int Shown;
+
         public MainContent()
         {
             InitializeComponent();
@@ -23,7 +26,10 @@ namespace LanveRen.Views
         {
             base.OnAppearing();
 
+            int shown = ++Shown;
             Device.StartTimer(TimeSpan.FromSeconds(0.5), () => {
+                if (shown != Shown)
+                    return false;
 
                 switch (Count)
                 {
@@ -56,9 +62,16 @@ namespace LanveRen.Views
                         break;
                 }
 
-                // Returning true keeps the timer firing every half second.
+                // Returning true keeps the timer firing every half second while the page shows.
                 return true;
             });
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+
+            Shown++;
         }
     }
 }
