@@ -1,5 +1,4 @@
 using System;
-using System.Xml.XPath;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
