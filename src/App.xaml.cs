@@ -5,9 +5,9 @@ namespace LanveRen
 {
     public partial class App : Application
     {
-        private static Xamarin.Forms.MasterDetailPage mainMenu;
+        private static MasterDetailPage mainMenu;
 
-        public static Xamarin.Forms.MasterDetailPage MainMenu { set => mainMenu = value; }
+        public static MasterDetailPage MainMenu { set => mainMenu = value; }
 
         public App()
         {
